@@ -19,7 +19,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
     /// <summary>
     /// Read Dynamic Data Store (DDS) Items from dynamic data store repository
     /// </summary>
-    public interface IDdsReader
+    public partial interface IDdsReader
     {
         /// <summary>
         /// When deleteItems is not given it is true, so the store is removed together with its
@@ -86,6 +86,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
 
         /// <summary>
         /// Saves or updates a DDS store object
+        /// Returns null when the store cannot be obtained or the type has no indexed property.
         /// </summary>
         /// <param name="obj">Object to be saved or updated</param>
         /// <returns>The identity (not used for update)</returns>
