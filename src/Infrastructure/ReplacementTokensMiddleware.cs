@@ -75,6 +75,9 @@ namespace Ralmevan.ReplacementTokens.Infrastructure
                 // The body must be pointed back at the client stream before writing, otherwise
                 // WriteAsync would go into the memory buffer and the client would receive nothing.
                 context.Response.Body = originalBodyStream;
+                // The replaced text can differ in length from the buffered body, so a length set
+                // by a later component (static files set one) no longer holds.
+                context.Response.ContentLength = null;
                 await context.Response.WriteAsync(text);
                 return;
             }
