@@ -69,6 +69,11 @@ namespace Ralmevan.ReplacementTokens.Tests
             Assert.Contains("<p>Hi, visitor.", body);
             Assert.DoesNotContain("[[", body);
             Assert.EndsWith("</html>", body.TrimEnd());
+
+            // An image passes through byte for byte, not as text.
+            bytes = await _factory.CreateClient().GetByteArrayAsync("/pixel.png");
+            Assert.Equal(69, bytes.Length);
+            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, bytes[..4]);
         }
 
         [Fact]
@@ -95,9 +100,13 @@ namespace Ralmevan.ReplacementTokens.Tests
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.StartsWith("/login", response.Headers.Location.PathAndQuery);
 
-            response = await (await SignInAsync("Editors")).PostAsync("/ReplacementTokens/DeleteAll", null);
-            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
-            Assert.StartsWith("/Account/AccessDenied", response.Headers.Location.PathAndQuery);
+            foreach (var role in new[] { "Editors", "CmsAdmin" })
+            {
+                // The host registers the default policy, which admits Administrators alone.
+                response = await (await SignInAsync(role)).PostAsync("/ReplacementTokens/DeleteAll", null);
+                Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+                Assert.StartsWith("/Account/AccessDenied", response.Headers.Location.PathAndQuery);
+            }
         }
 
         [Fact]

@@ -19,10 +19,10 @@ using Ralmevan.ReplacementTokens.Repositories.Factories;
 namespace Ralmevan.ReplacementTokens.Controllers
 {
     /// <summary>
-    /// Only users in one of the three listed roles reach any action, and each action answers at
-    /// /ReplacementTokens/{action name}.
+    /// Only users whom the policy registered by AddReplacementTokens admits reach any action, and
+    /// each action answers at /ReplacementTokens/{action name}.
     /// </summary>
-    [Authorize(Roles = "CmsAdmin,WebAdmins,Administrators")]
+    [Authorize(Policy = Constants.AuthorizationPolicyName)]
     [Route("[controller]")]
     public class ReplacementTokensController : Controller
     {

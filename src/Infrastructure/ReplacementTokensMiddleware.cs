@@ -44,14 +44,25 @@ namespace Ralmevan.ReplacementTokens.Infrastructure
 
             try
             {
-                // Later components write into this memory stream, so the whole body, of any
-                // content type, is read back as one string.
+                // Later components write into this memory stream, so the whole body is read back
+                // as one string when it is text.
                 using var responseBody = new MemoryStream();
                 context.Response.Body = responseBody;
 
                 await _next(context);
 
                 responseBody.Seek(0, SeekOrigin.Begin);
+
+                // Images, downloads and compressed bodies are sent on byte for byte, since decoding
+                // them as text would corrupt them.
+                var contentType = context.Response.ContentType;
+                if (context.Response.Headers.ContentEncoding.Count > 0 || (contentType != null && !new[] { "text/", "json", "xml", "javascript" }.Any(type => contentType.Contains(type, StringComparison.OrdinalIgnoreCase))))
+                {
+                    context.Response.Body = originalBodyStream;
+                    await responseBody.CopyToAsync(originalBodyStream);
+                    return;
+                }
+
                 using var reader = new StreamReader(responseBody);
 
                 var text = await reader.ReadToEndAsync();
