@@ -32,16 +32,16 @@ namespace Ralmevan.ReplacementTokens.Infrastructure
                 .AddScoped<IDdsReader, DdsReader>()
                 .AddAuthorization(options =>
                 {
-                    options.AddPolicy("ReplacementTokens", policyConfig);
+                    options.AddPolicy(Constants.AuthorizationPolicyName, policyConfig);
                 })
                 .Configure<ProtectedModuleOptions>(options =>
                 {
                     // The check means that calling AddReplacementTokens more than once, or a host
                     // that already lists the module, leaves a single module entry, matched without
                     // regard to case.
-                    if (!options.Items.Any(module => module.Name.Equals("Ralmevan.ReplacementTokens", StringComparison.OrdinalIgnoreCase)))
+                    if (!options.Items.Any(module => module.Name.Equals(Constants.ModuleName, StringComparison.OrdinalIgnoreCase)))
                     {
-                        options.Items.Add(new ModuleDetails { Name = "Ralmevan.ReplacementTokens" });
+                        options.Items.Add(new ModuleDetails { Name = Constants.ModuleName });
                     }
                 });
         }
