@@ -30,7 +30,7 @@ namespace Ralmevan.ReplacementTokens.Controllers
         [Route("[action]")]
         public IActionResult Index(string q, int? page)
         {
-            IList<ReplacementTokenDdsModel> tokens = Repositories.Factories.DdsReaderFactory.Instance.GetAllItems<ReplacementTokenDdsModel>();
+            IList<ReplacementTokenDdsModel> tokens = DdsReaderFactory.Instance.GetAllItems<ReplacementTokenDdsModel>();
 
             return View("/Ralmevan.ReplacementTokens.Views/Views/ReplacementTokens/Index.cshtml", tokens);
         }
@@ -51,12 +51,12 @@ namespace Ralmevan.ReplacementTokens.Controllers
             }
             try
             {
-                var tokenKeys = Repositories.Factories.DdsReaderFactory.Instance.GetAllItems<ReplacementTokenDdsModel>();
-                if (tokenKeys != null)
+                var storedTokens = DdsReaderFactory.Instance.GetAllItems<ReplacementTokenDdsModel>();
+                if (storedTokens != null)
                 {
                     // Keys are compared ignoring case, so "Name" and "NAME" clash, and only the
                     // first match is checked.
-                    ReplacementTokenDdsModel existingToken = tokenKeys.FirstOrDefault(x => x.Key.Equals(token.Key, StringComparison.InvariantCultureIgnoreCase));
+                    ReplacementTokenDdsModel existingToken = storedTokens.FirstOrDefault(x => x.Key.Equals(token.Key, StringComparison.InvariantCultureIgnoreCase));
                     // A match counts as a duplicate only when it belongs to another store item.
                     // For example, saving item 7 with its own key "Name" matches item 7 and
                     // passes, but a new token keyed "name" while item 7 holds "Name" is rejected.
@@ -71,7 +71,7 @@ namespace Ralmevan.ReplacementTokens.Controllers
                 // new token.
                 if (token.StoreId > 0)
                 {
-                    tokenToSave = Repositories.Factories.DdsReaderFactory.Instance.GetItem<ReplacementTokenDdsModel>(Convert.ToInt64(token.StoreId));
+                    tokenToSave = DdsReaderFactory.Instance.GetItem<ReplacementTokenDdsModel>(token.StoreId);
                     // Only a found item receives the posted key and value.
                     if (tokenToSave != null)
                     {
@@ -83,7 +83,7 @@ namespace Ralmevan.ReplacementTokens.Controllers
                 {
                     tokenToSave = new ReplacementTokenDdsModel { Key = token.Key, Value = token.Value };
                 }
-                Repositories.Factories.DdsReaderFactory.Instance.SaveItem<ReplacementTokenDdsModel>(tokenToSave);
+                DdsReaderFactory.Instance.SaveItem<ReplacementTokenDdsModel>(tokenToSave);
             }
             catch (Exception ex)
             {
@@ -100,7 +100,7 @@ namespace Ralmevan.ReplacementTokens.Controllers
         {
             try
             {
-                ReplacementTokenDdsModel existingToken = DdsReaderFactory.Instance.GetItem<ReplacementTokenDdsModel>(Convert.ToInt64(id));
+                ReplacementTokenDdsModel existingToken = DdsReaderFactory.Instance.GetItem<ReplacementTokenDdsModel>(id);
                 // The reader's boolean result becomes the success flag, so a delete the store does
                 // not carry out reports false.
                 var result = DdsReaderFactory.Instance.DeleteItem<ReplacementTokenDdsModel>(existingToken);
