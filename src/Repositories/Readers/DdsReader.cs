@@ -55,7 +55,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
             return store.Save(item) != null;
         }
 
-        public Identity SaveOrUpdate<T>(Object obj) where T : class
+        public Identity SaveOrUpdate<T>(object obj) where T : class
         {
             var store = DynamicDataStoreFactory.Instance.GetStore(typeof(T));
             if (store == null)
@@ -140,7 +140,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
             var parameter = Expression.Parameter(typeof(T));
             var expression = Expression.Lambda<Func<T, bool>>(
                 Expression.Equal(
-                    Expression.Property(parameter, typeof(T).GetProperty(property.Property.Name)),
+                    Expression.Property(parameter, property.Property),
                     Expression.Constant(id)
                 ),
                 parameter
@@ -157,11 +157,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
 
             // Both parts of the Identity must match, unlike the long and Guid overloads, which
             // each compare only one part.
-            var item = store.Items<T>().Where(x => x.Id.StoreId == id.StoreId && x.Id.ExternalId == id.ExternalId).FirstOrDefault();
-            if (item != null)
-                return item;
-
-            return default;
+            return store.Items<T>().Where(x => x.Id.StoreId == id.StoreId && x.Id.ExternalId == id.ExternalId).FirstOrDefault();
         }
 
         public T GetItem<T>(long id) where T : IDynamicData
@@ -170,11 +166,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
             if (store == null)
                 return default;
 
-            var item = store.Items<T>().Where(x => x.Id.StoreId == id).FirstOrDefault();
-            if (item != null)
-                return item;
-
-            return default;
+            return store.Items<T>().Where(x => x.Id.StoreId == id).FirstOrDefault();
         }
 
         public T GetItem<T>(Guid id) where T : IDynamicData
@@ -183,11 +175,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
             if (store == null)
                 return default;
 
-            var item = store.Items<T>().Where(x => x.Id.ExternalId == id).FirstOrDefault();
-            if (item != null)
-                return item;
-
-            return default;
+            return store.Items<T>().Where(x => x.Id.ExternalId == id).FirstOrDefault();
         }
 
         public List<ReplacementTokenDdsModel> GetAllTokenEntries()
