@@ -24,12 +24,10 @@ namespace Ralmevan.ReplacementTokens.Business.Admin
                 AuthorizationPolicy = "episerver:cmsadmin"
             };
 
-            var menuItems = new List<MenuItem>(3)
+            return new List<MenuItem>
             {
                 replacementTokensMenu
             };
-
-            return menuItems;
         }
     }
 }
