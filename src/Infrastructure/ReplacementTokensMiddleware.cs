@@ -90,7 +90,6 @@ namespace Ralmevan.ReplacementTokens.Infrastructure
                 // by a later component (static files set one) no longer holds.
                 context.Response.ContentLength = null;
                 await context.Response.WriteAsync(text);
-                return;
             }
             finally
             {
