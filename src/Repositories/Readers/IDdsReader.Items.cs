@@ -51,7 +51,7 @@ namespace Ralmevan.ReplacementTokens.Repositories.Readers
         /// </summary>
         /// <param name="id"><see cref="Identity"/> Id for a DDS item</param>
         /// <returns>DDS item requested</returns>
-        T GetItem<T>(EPiServer.Data.Identity id)
+        T GetItem<T>(Identity id)
             where T : IDynamicData;
 
         /// <summary>
