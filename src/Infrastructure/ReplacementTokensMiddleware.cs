@@ -19,6 +19,7 @@ namespace Ralmevan.ReplacementTokens.Infrastructure
     public class ReplacementTokensMiddleware
     {
         private readonly RequestDelegate _next;
+        private static readonly string[] TextContentTypes = { "text/", "json", "xml", "javascript" };
 
         public ReplacementTokensMiddleware(RequestDelegate next)
         {
@@ -56,7 +57,7 @@ namespace Ralmevan.ReplacementTokens.Infrastructure
                 // Images, downloads and compressed bodies are sent on byte for byte, since decoding
                 // them as text would corrupt them.
                 var contentType = context.Response.ContentType;
-                if (context.Response.Headers.ContentEncoding.Count > 0 || (contentType != null && !new[] { "text/", "json", "xml", "javascript" }.Any(type => contentType.Contains(type, StringComparison.OrdinalIgnoreCase))))
+                if (context.Response.Headers.ContentEncoding.Count > 0 || (contentType != null && !TextContentTypes.Any(type => contentType.Contains(type, StringComparison.OrdinalIgnoreCase))))
                 {
                     context.Response.Body = originalBodyStream;
                     await responseBody.CopyToAsync(originalBodyStream);
